@@ -26,7 +26,7 @@ namespace Cherry.Extension
         public static void CreateFileDirectory(string file)
         {
             var directoryName = Path.GetDirectoryName(file);
-            if (directoryName != null)
+            if (directoryName.HasValue())
                 Directory.CreateDirectory(directoryName);
         }
 
@@ -38,9 +38,11 @@ namespace Cherry.Extension
                 if (uriPath is null)
                     return null;
 
-                // CodeBase is a file URI, and GetDirectoryName keeps its scheme; the six dropped
-                // characters are that prefix, e.g. file:\C:\app becomes C:\app.
-                var uri = uriPath.Substring(6, uriPath.Length - 6);
+                // CodeBase is a file URI, and GetDirectoryName keeps its scheme; the dropped prefix
+                // is file:\ on Windows (file:\C:\app becomes C:\app) and file: elsewhere
+                // (file:/app becomes /app).
+                var prefixLength = Path.DirectorySeparatorChar == '\\' ? 6 : 5;
+                var uri = uriPath.Substring(prefixLength, uriPath.Length - prefixLength);
                 
                 return uri;
 
@@ -63,8 +65,7 @@ namespace Cherry.Extension
 
                 fileNames = fileNames.Where(f =>
                 {
-                    const string isNumberFilePattern = @"[0-9]{3}\.xls$";
-                    return f.IsPattern(isNumberFilePattern);
+                    return f.IsPattern(fileNamePattern);
                 }).ToList();
 
 
