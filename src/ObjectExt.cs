@@ -4,6 +4,8 @@ using System.Data;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Threading;
 using Newtonsoft.Json;
 
 namespace Cherry.Extension
@@ -14,7 +16,9 @@ namespace Cherry.Extension
         /// Property names matched here are skipped by UpdateValuePropertiesTo and
         /// IsEntitySameValue, which keeps keys and audit columns out of updates and comparisons.
         /// </summary>
-        private const string IgnorePropertyPattern = "^(Id)|(CompanyGroupId)|(CompanyMasterCode)|(UpdatedUser)|(UpdatedUtc)|(CreatedUser)|(CreatedUtc)|(Timestamp)|(IsDeleted)$";
+        private const string IgnorePropertyPattern = "^((Id)|(CompanyGroupId)|(CompanyMasterCode)|(UpdatedUser)|(UpdatedUtc)|(CreatedUser)|(CreatedUtc)|(Timestamp)|(IsDeleted))$";
+        private static readonly ConditionalWeakTable<object, string> ObjectNumbers = new();
+        private static long _lastObjectNumber;
         /// <summary>
         /// Maps each audit id property to the property that receives the user name in
         /// FillUserNames; a type needs both to take part.
@@ -87,21 +91,21 @@ namespace Cherry.Extension
 
         public static bool IsString(this Type type)
         {
-            return type.ToString().IsPattern("System\\.String");
+            return type.ToString().IsPattern("^System\\.String$");
         }
 
         /// <summary>
         /// Decides which properties count as scalar for the copy, sync and compare helpers below,
-        /// by testing the type's name text.
+        /// by testing the type's name text; arrays and generic collections of these never count.
         /// </summary>
         public static bool IsValueType(this Type type)
         {
-            return type.ToString().IsPattern(@"System\.(Int)|(String)|(Boolean)|(DateTime)|(Decimal)");
+            return type.ToString().IsPattern(@"^System\.(Nullable`1\[System\.)?(Int|String|Boolean|DateTime|Decimal)[^\[]*$");
         }
 
         public static bool IsDateTimeType(this Type type)
         {
-            return type.ToString().IsPattern(@"System\.DateTime");
+            return type.ToString().IsPattern(@"System\.DateTime\b");
         }
 
         public static bool IsIntType(this Type type)
@@ -267,10 +271,10 @@ namespace Cherry.Extension
                     var clonedProp = t.GetProperty(p.Name);
                     clonedProp?.SetValue(clone, v);
                 }
-                else
+                else if (v != null)
                 {
                     var nested = p.PropertyType;
-                    // Keyed by the related type's name, not the property name, so two properties
+                    // Keyed by the related type's name, not the property name, so two set properties
                     // of the same type share one entry and the last one wins; Id must hold an int.
                     idCodeDic[nested.Name] = new IdCode() { Id = (int?)nested.GetProperty("Id")?.GetValue(v), Code = (string)nested.GetProperty("Code")?.GetValue(v) };
 
@@ -517,9 +521,8 @@ namespace Cherry.Extension
                     {
                         foreach (var p in propValueList)
                         {
-                            // Visited objects are tracked by type name and Id, not by reference,
-                            // so a second object with the same type and Id, or another object of a
-                            // type without Id, is skipped.
+                            // Visited objects are tracked by reference, so only an object already
+                            // met in this graph is skipped.
                             if (!safeHashSet.Contains(p.HashKey()))
                             {
                                 p.ToLocalDates(timezoneId, safeHashSet);
@@ -663,8 +666,8 @@ namespace Cherry.Extension
         }
 
         /// <summary>
-        /// The key has the form TypeName-Id, e.g. Order-12; a type without Id, or with a null Id,
-        /// gives TypeName-.
+        /// The key has the form TypeName-Id-N, e.g. Order-12-3, where N numbers each object the
+        /// first time it is seen, so two objects never share a key even with the same type and Id.
         /// </summary>
         private static string HashKey(this object source)
         {
@@ -677,7 +680,8 @@ namespace Cherry.Extension
             if (idProp != null)
                 idValue = idProp.GetValue(source, null)?.ToString();
 
-            return keySuffix + "-" + idValue;
+            var objectNumber = ObjectNumbers.GetValue(source, _ => Interlocked.Increment(ref _lastObjectNumber).ToString());
+            return keySuffix + "-" + idValue + "-" + objectNumber;
         }
 
         public static string ToTrimString<T>(this T source)

@@ -31,6 +31,9 @@ namespace Cherry.Extension.Tests
         public string CreatorName { get; set; }
         public long? UpdatedId { get; set; }
         public string UpdaterName { get; set; }
+        public string IdentityNumber { get; set; }
+        public List<string> Tags { get; set; }
+        public DateTimeOffset? PaidUtc { get; set; }
     }
 
     public class OrderLine

@@ -72,8 +72,9 @@ namespace Cherry.Extension.Tests
         [Fact]
         public void TouchStringTypes_CleansStrings()
         {
-            var order = new Order { Name = "  Tea  ", Code = " t1 ", Note = "   " };
+            var order = new Order { Name = "  Tea  ", Code = " t1 ", Note = "   ", Tags = new List<string> { " a " } };
             order.TouchStringTypes();
+            Assert.Equal(new[] { " a " }, order.Tags);
             Assert.Equal("Tea", order.Name);
             Assert.Equal("T1", order.Code);
             Assert.Null(order.Note);
@@ -99,6 +100,7 @@ namespace Cherry.Extension.Tests
             var source = NewOrder();
             source.Name = " Tea ";
             source.Customer = new Customer { Id = 3 };
+            source.Tags = new List<string> { "a" };
             var copy = source.CopyValueTypes();
             Assert.Equal("Tea", copy.Name);
             Assert.Equal(" Tea ", source.Name);
@@ -142,6 +144,9 @@ namespace Cherry.Extension.Tests
             Assert.Equal("A1", copy.CustomerCode);
             Assert.Equal("Tea", copy.Name);
             Assert.Null(copy.Customer);
+
+            source.Customer = null;
+            Assert.Equal("OLD", source.CopyValueTypesWithRelations().CustomerCode);
         }
 
         [Fact]
@@ -165,6 +170,11 @@ namespace Cherry.Extension.Tests
             Assert.Equal("alice", target.UpdatedUser);
             Assert.InRange(target.UpdatedUtc.Value, DateTime.UtcNow.AddMinutes(-1), DateTime.UtcNow);
             Assert.True(NewOrder().IsEntitySameValue(target));
+
+            var numbered = new Order { IdentityNumber = "P-7" };
+            Assert.False(numbered.IsEntitySameValue(target));
+            numbered.UpdateValuePropertiesTo(target);
+            Assert.Equal("P-7", target.IdentityNumber);
         }
 
         [Fact]
@@ -211,7 +221,10 @@ namespace Cherry.Extension.Tests
         {
             var order = NewOrder();
             order.UpdatedUtc = new DateTime(2026, 6, 1, 12, 0, 0);
+            var paid = new DateTimeOffset(2026, 6, 1, 12, 0, 0, TimeSpan.Zero);
+            order.PaidUtc = paid;
             order.ToLocalDates("Asia/Tokyo");
+            Assert.Equal(paid, order.PaidUtc);
             Assert.Equal(new DateTime(2026, 1, 1, 9, 0, 0), order.ShippedUtc);
             Assert.Equal(new DateTime(2026, 6, 1, 21, 0, 0), order.UpdatedUtc);
         }
@@ -220,9 +233,14 @@ namespace Cherry.Extension.Tests
         public void ToLocalDates_FollowsListsAndStopsOnBackReference()
         {
             var order = NewOrder();
-            order.Lines = new List<OrderLine> { new OrderLine { Id = 5, Order = order, ShippedUtc = new DateTime(2026, 2, 1, 0, 0, 0) } };
+            order.Lines = new List<OrderLine>
+            {
+                new OrderLine { Order = order, ShippedUtc = new DateTime(2026, 2, 1, 0, 0, 0) },
+                new OrderLine { Order = order, ShippedUtc = new DateTime(2026, 2, 1, 0, 0, 0) }
+            };
             order.ToLocalDates("Asia/Tokyo");
             Assert.Equal(new DateTime(2026, 2, 1, 9, 0, 0), order.Lines[0].ShippedUtc);
+            Assert.Equal(new DateTime(2026, 2, 1, 9, 0, 0), order.Lines[1].ShippedUtc);
             Assert.Equal(new DateTime(2026, 1, 1, 9, 0, 0), order.ShippedUtc);
         }
 
@@ -232,18 +250,19 @@ namespace Cherry.Extension.Tests
             var order = NewOrder();
             order.CreatedId = 10;
             order.UpdatedId = 11;
-            order.Lines = new List<OrderLine> { new OrderLine { Id = 5, Order = order, CreatedId = 20 } };
+            order.Lines = new List<OrderLine> { new OrderLine { Order = order, CreatedId = 20 }, new OrderLine { CreatedId = 21 } };
 
             var ids = new Dictionary<long, string> { [-1] = string.Empty };
             order.FillUserNames(ids);
-            Assert.Equal(new[] { -1L, 20, 10, 11 }, ids.Keys);
+            Assert.Equal(new[] { -1L, 20, 21, 10, 11 }, ids.Keys);
             Assert.Equal("1", ids[20]);
             Assert.Null(order.CreatorName);
             Assert.Equal(new[] { "CreatedId", "UpdatedId" }, ObjectExt.AuditProperties.Keys);
 
-            order.FillUserNames(new Dictionary<long, string> { [10] = "Ann", [20] = "Bob" });
+            order.FillUserNames(new Dictionary<long, string> { [10] = "Ann", [20] = "Bob", [21] = "Cy" });
             Assert.Equal("Ann", order.CreatorName);
             Assert.Equal("Bob", order.Lines[0].CreatorName);
+            Assert.Equal("Cy", order.Lines[1].CreatorName);
             Assert.Null(order.UpdaterName);
         }
 
