@@ -16,9 +16,7 @@ namespace Cherry.Extension
             string v1 = obj1 == null ? String.Empty : obj1.Trim();
             string v2 = obj2 == null ? String.Empty : obj2.Trim();
 
-            var isSame = v1 == v2;
-
-            return isSame;
+            return v1 == v2;
 
         }
     }

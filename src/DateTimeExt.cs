@@ -15,8 +15,7 @@ namespace Cherry.Extension
             // Relabels the value as UTC without shifting its ticks, so Local or Unspecified inputs
             // are taken to be UTC already.
             utc = DateTime.SpecifyKind(utc, DateTimeKind.Utc);
-            var converted = TimeZoneInfo.ConvertTimeFromUtc(utc, TimeZoneInfo.FindSystemTimeZoneById(timeZoneId));
-            return converted;
+            return TimeZoneInfo.ConvertTimeFromUtc(utc, TimeZoneInfo.FindSystemTimeZoneById(timeZoneId));
         }
 
         public static DateTime Value(this DateTime? input, DateTime? defaultValue = null)
@@ -35,23 +34,19 @@ namespace Cherry.Extension
         public static string ToUsString(this DateTime input)
         {
             // Two-digit year with dashes, so the century is lost.
-            var us = string.Format("{0:MM-dd-yy}", input);
-            return us;
+            return string.Format("{0:MM-dd-yy}", input);
         }
 
         public static string ToIsoDateOnlyString(this DateTime input)
         {
-            var iso = string.Format("{0:yyyy-MM-dd}", input);
-            return iso;
+            return string.Format("{0:yyyy-MM-dd}", input);
         }
 
         public static string ToIsoFullDateString(this DateTime input)
         {
             // The colons are escaped so the culture's time separator is never used; seven
             // fractional digits, with no offset and no Z.
-            var iso = string.Format("{0:yyyy-MM-ddTHH\\:mm\\:ss.fffffff}", input);
-
-            return iso;
+            return string.Format("{0:yyyy-MM-ddTHH\\:mm\\:ss.fffffff}", input);
         }
 
         /// <summary>
@@ -82,9 +77,8 @@ namespace Cherry.Extension
 
             // Only the named group value is parsed, with the current culture; a failed parse gives
             // null.
-            foreach (var group in dtMatch.Groups)
+            foreach (Group item in dtMatch.Groups)
             {
-                var item = (Group)group;
                 if (item.Name != "value")
                     continue;
 

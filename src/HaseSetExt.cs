@@ -10,8 +10,7 @@ namespace Cherry.Extension
         /// </summary>
         public static HashSet<T> ToHashSet<T>(this IEnumerable<T> source, IEqualityComparer<T> comparer = null)
         {
-            var hashSet = new HashSet<T>(source, comparer);
-            return hashSet;
+            return new HashSet<T>(source, comparer);
         }
     }
 }

@@ -42,9 +42,7 @@ namespace Cherry.Extension
                 // is file:\ on Windows (file:\C:\app becomes C:\app) and file: elsewhere
                 // (file:/app becomes /app).
                 var prefixLength = Path.DirectorySeparatorChar == '\\' ? 6 : 5;
-                var uri = uriPath.Substring(prefixLength, uriPath.Length - prefixLength);
-                
-                return uri;
+                return uriPath.Substring(prefixLength, uriPath.Length - prefixLength);
 
 
             }

@@ -59,10 +59,7 @@ namespace Cherry.Extension
                 * we have to ignore some property related to db entity
                 */
 
-            var contract = JsonConvert.SerializeObject(source, indentedFormat, serializerOptions);
-
-
-            return contract;
+            return JsonConvert.SerializeObject(source, indentedFormat, serializerOptions);
         }
 
         /// <summary>
@@ -83,9 +80,7 @@ namespace Cherry.Extension
         public static T Clone<T>(this T source)
         {
             var json = source.SerializeJsonString();
-            var clone = JsonConvert.DeserializeObject<T>(json);
-
-            return clone;
+            return JsonConvert.DeserializeObject<T>(json);
 
         }
 
