@@ -176,14 +176,10 @@ namespace Cherry.Extension
 
                 var v = p.GetValue(source, null);
 
-                switch (p.PropertyType.IsValueType())
+                if (p.PropertyType.IsValueType() && p.CanWrite)
                 {
-                    case true when p.CanWrite:
-                        {
-                            var clonedProp = t.GetProperty(p.Name);
-                            clonedProp?.SetValue(clone, v);
-                            break;
-                        }
+                    var clonedProp = t.GetProperty(p.Name);
+                    clonedProp?.SetValue(clone, v);
                 }
             }
 
@@ -614,12 +610,8 @@ namespace Cherry.Extension
             // only -1, the first new id gets "1".
             if (names.ContainsKey(-1))
             {
-                foreach (var (key, value) in AuditProperties.AsEnumerable().ToList())
+                foreach (var (idProperty, userName) in AuditProperties)
                 {
-
-                    var idProperty = key;
-                    var userName = value;
-
                     if (!(source.HasProperty(idProperty) && source.HasProperty(userName)))
                         continue;
 
@@ -636,11 +628,8 @@ namespace Cherry.Extension
             }
             else
             {
-                foreach (var (key, value) in AuditProperties.AsEnumerable().ToList())
+                foreach (var (idProperty, userName) in AuditProperties)
                 {
-                    var idProperty = key;
-                    var userName = value;
-
                     if (!(source.HasProperty(idProperty) && source.HasProperty(userName)))
                         continue;
 
