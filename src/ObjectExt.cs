@@ -331,17 +331,17 @@ namespace Cherry.Extension
                 if (p.PropertyType.IsValueType())
                 {
                    
-                   var clonedProp = t.GetProperty(p.Name);
+                   var targetProp = t.GetProperty(p.Name);
                   
-                    if (clonedProp != null)
+                    if (targetProp != null)
                     {
-                        var pVal = clonedProp.GetValue(target, null);
-                        var v = p.GetValue(source, null);
+                        var targetValue = targetProp.GetValue(target, null);
+                        var sourceValue = p.GetValue(source, null);
                         // object.Equals compares boxed values by value, so equal numbers or
                         // strings count as unchanged.
-                        if (!object.Equals(pVal, v))
+                        if (!object.Equals(targetValue, sourceValue))
                         {
-                            clonedProp.SetValue(target, v);
+                            targetProp.SetValue(target, sourceValue);
                             hasUpdate = true;
                         }
                     }
@@ -375,15 +375,15 @@ namespace Cherry.Extension
                 if (p.Name.IsPattern(IgnorePropertyPattern))
                     continue;
 
-                var clonedProp = t.GetProperty(p.Name);
-                if (clonedProp != null)
+                var targetProp = t.GetProperty(p.Name);
+                if (targetProp != null)
                 {
-                    var targetValue = clonedProp.GetValue(target);
+                    var targetValue = targetProp.GetValue(target);
                     var sourceValue = p.GetValue(source);
                     if (object.Equals(targetValue, sourceValue))
                         continue;
                     
-                    clonedProp.SetValue(target, sourceValue);
+                    targetProp.SetValue(target, sourceValue);
                 }
                 hasUpdate = true;
             }
@@ -427,10 +427,10 @@ namespace Cherry.Extension
                 if (p.Name.IsPattern(IgnorePropertyPattern))
                     continue;
 
-                var clonedProp = t.GetProperty(p.Name);
-                if (clonedProp != null)
+                var targetProp = t.GetProperty(p.Name);
+                if (targetProp != null)
                 {
-                    var targetValue = clonedProp.GetValue(target);
+                    var targetValue = targetProp.GetValue(target);
                     var sourceValue = p.GetValue(source);
                     if (!object.Equals(targetValue, sourceValue))
                         return false;
@@ -656,7 +656,7 @@ namespace Cherry.Extension
         private static string HashKey(this object source)
         {
             var type = source.GetType();
-            var keySuffix = type.Name;
+            var typeName = type.Name;
             
             var idProp = type.GetProperty("Id");
 
@@ -665,7 +665,7 @@ namespace Cherry.Extension
                 idValue = idProp.GetValue(source, null)?.ToString();
 
             var objectNumber = ObjectNumbers.GetValue(source, _ => Interlocked.Increment(ref _lastObjectNumber).ToString());
-            return keySuffix + "-" + idValue + "-" + objectNumber;
+            return typeName + "-" + idValue + "-" + objectNumber;
         }
 
         public static string ToTrimString<T>(this T source)
