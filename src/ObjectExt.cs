@@ -650,22 +650,15 @@ namespace Cherry.Extension
         }
 
         /// <summary>
-        /// The key has the form TypeName-Id-N, e.g. Order-12-3, where N numbers each object the
-        /// first time it is seen, so two objects never share a key even with the same type and Id.
+        /// The key has the form TypeName-N, e.g. Order-3, where N numbers each object the first
+        /// time it is seen, so two objects never share a key even with the same type and Id.
         /// </summary>
         private static string HashKey(this object source)
         {
-            var type = source.GetType();
-            var typeName = type.Name;
-            
-            var idProp = type.GetProperty("Id");
-
-            var idValue = string.Empty;
-            if (idProp != null)
-                idValue = idProp.GetValue(source, null)?.ToString();
+            var typeName = source.GetType().Name;
 
             var objectNumber = ObjectNumbers.GetValue(source, _ => Interlocked.Increment(ref _lastObjectNumber).ToString());
-            return typeName + "-" + idValue + "-" + objectNumber;
+            return typeName + "-" + objectNumber;
         }
 
         public static string ToTrimString<T>(this T source)
